@@ -10,7 +10,7 @@ namespace CustomerDetails
             {
                
 
-                string connectString = "Data Source= devbox.example\\SQLEXPRESS; Integrated Security=SSPI;Initial Catalog=CustomerData;";
+                string connectString = Environment.GetEnvironmentVariable("CUSTOMERDATA") ?? "Data Source= devbox.example\\SQLEXPRESS; Integrated Security=SSPI;Initial Catalog=CustomerData;";
                 using (SqlConnection dbCon = new SqlConnection(connectString))
                 {
                     
@@ -38,7 +38,7 @@ namespace CustomerDetails
 
                     
                 }
-                using (SqlConnection conn = new SqlConnection("Data Source= devbox.example\\SQLEXPRESS; Integrated Security=SSPI;Initial Catalog=CustomerData;"))
+                using (SqlConnection conn = new SqlConnection(connectString))
                 {
                     conn.Open();
                     using (SqlCommand sqlCom = new SqlCommand("SELECT Name,Email,Amount FROM Customer order by id desc", conn))
